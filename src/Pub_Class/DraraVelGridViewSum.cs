@@ -141,7 +141,7 @@ namespace Pub_Class
             //清空
             for (t = 0; t < c; t++)
             {
-                oGridsum.Rows[0].Cells[t].Value = "";
+                oGridsum.Rows[0].Cells[ClsPub.isInt(_Cols[t])].Value = "";
             }
             try
             {//循环计算合计列

@@ -608,6 +608,17 @@ namespace BarcodePrintEngine
                 return string.Empty;
         }
 
+        // 设置报表：记录打印网格及其选择列，载入模板并挂接报表事件
+        private void Sub_SetReport(string sFileName, DataGridView grid)
+        {
+            _printGrid = grid;
+            _selectColIndex = Fun_GetCol("选择", grid);
+            Report = new gregn6Lib.GridppReport();
+            Report.LoadFromFile(sFileName);
+            Report.FetchRecord += new gregn6Lib._IGridppReportEvents_FetchRecordEventHandler(ReportFetchRecordByDataTable);
+            Report.BeforePostRecord += new gregn6Lib._IGridppReportEvents_BeforePostRecordEventHandler(ReportBeforePostRecord);
+        }
+
         // 当在报表(模板)中添加数据行之前(BeforePostRecord),将触发该事件(此处实际没有用到不需要写代码)。
         private void ReportBeforePostRecord()
         {
