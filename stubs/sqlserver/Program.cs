@@ -156,7 +156,7 @@ static class TdsServer
         catch (Exception e)
         {
             pg.Dispose();
-            reply.Error(18456, e.Message);
+            reply.Error(18456, Message(e));
             reply.Done(0x02, 0);
             return null;
         }
@@ -241,9 +241,14 @@ static class TdsServer
         }
         catch (Exception e)
         {
-            reply.Error(50000, e.Message);
+            reply.Error(50000, Message(e));
             reply.Done(0x02, 0);
         }
+    }
+
+    static string Message(Exception e)
+    {
+        return e is PostgresException pe ? pe.MessageText : e.Message;
     }
 
     static void WriteResult(NpgsqlDataReader reader, TokenWriter reply)

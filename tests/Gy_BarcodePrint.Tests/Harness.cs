@@ -30,6 +30,12 @@ namespace Gy_BarcodePrint.Tests
             get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "BarcodeLabel.grf"); }
         }
 
+        // 与 LogService 相同的日志路径写法
+        public static string LogFile
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory + "Vlog\\webapi" + DateTime.Now.ToString("yyyyMMdd") + ".txt"; }
+        }
+
         static Harness()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath("SQLAPI.config")));

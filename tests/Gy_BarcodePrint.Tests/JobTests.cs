@@ -116,13 +116,12 @@ namespace Gy_BarcodePrint.Tests
         public void Logging_AliasChangeWritesDatedLine()
         {
             string alias = NewAlias();
-            string log = AppDomain.CurrentDomain.BaseDirectory + "Vlog\\webapi" + DateTime.Now.ToString("yyyyMMdd") + ".txt";
             using (var form = Start(""))
             {
                 Get<TextBox>(form, "txtDeviceAlias").Text = alias;
                 Call(form, "SaveDeviceAlias");
             }
-            Assert.Contains(File.ReadAllLines(log), l => l.EndsWith(" 设备别名已更新为：" + alias));
+            Assert.Contains(File.ReadAllLines(LogFile), l => l.EndsWith(" 设备别名已更新为：" + alias));
         }
 
         [Fact]
