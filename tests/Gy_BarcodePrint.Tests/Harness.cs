@@ -36,7 +36,8 @@ namespace Gy_BarcodePrint.Tests
             get { return AppDomain.CurrentDomain.BaseDirectory + "Vlog\\webapi" + DateTime.Now.ToString("yyyyMMdd") + ".txt"; }
         }
 
-        static Harness()
+        // 每个测试前：把程序的数据库配置放到程序读取的位置
+        public static void CopyDatabaseConfig()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath("SQLAPI.config")));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "SQLAPI.config"), ConfigPath("SQLAPI.config"), true);

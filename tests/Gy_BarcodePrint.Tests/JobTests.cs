@@ -16,6 +16,11 @@ namespace Gy_BarcodePrint.Tests
     /// </summary>
     public class JobTests
     {
+        public JobTests()
+        {
+            CopyDatabaseConfig();
+        }
+
         [Fact]
         public void Start_ShowsSavedAliasAndPrinter_AndSplitsRowsBetweenTabs()
         {

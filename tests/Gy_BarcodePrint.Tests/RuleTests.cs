@@ -17,6 +17,11 @@ namespace Gy_BarcodePrint.Tests
     /// </summary>
     public class RuleTests
     {
+        public RuleTests()
+        {
+            CopyDatabaseConfig();
+        }
+
         [Fact]
         public void StartButton_NeedsInstalledPrinterAndAlias_AndAutoPrintStopsWhenEitherChanges()
         {
