@@ -63,10 +63,6 @@ static class TdsServer
                     {
                         Execute(pg, ReadRpcStatement(msg), reply);
                     }
-                    else if (type == 0x06)
-                    {
-                        reply.Done(0x20, 0);
-                    }
                     Send(stream, 0x04, reply.ToArray());
                 }
             }
