@@ -198,6 +198,10 @@ namespace Pub_Class
         }
         public void Sub_DelRow()
         {//删除行
+            if (ogrdMain.CurrentRow == null)
+            {
+                return;
+            }
             int c = ogrdMain.CurrentRow.Index;
             int t = ogrdMain.CurrentCell.ColumnIndex;
             DisplayCurRow();

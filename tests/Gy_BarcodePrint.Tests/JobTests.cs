@@ -135,6 +135,9 @@ namespace Gy_BarcodePrint.Tests
             ClsGridViewSum sum = NewGridSum();
             sum.Total();
             Assert.Equal(new object[] { "合计", "", "3.5", "30" }, sum.oGridsum.Rows[0].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+
+            // 主表格没有当前行时，删除行与增加行一样不做任何事
+            new ClsGridViewSum().Sub_DelRow();
         }
 
         // 序号列 0；第 2、3 列合计；第 2 列中有一个非数字值
