@@ -846,7 +846,7 @@ namespace BarcodePrintEngine
         }
 
         // 退出程序时释放定时器
-        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        private void Gy_BarcodePrint_FormClosed(object sender, FormClosedEventArgs e)
         {
             timer1?.Stop();
             timer1?.Dispose();
@@ -1044,7 +1044,7 @@ namespace BarcodePrintEngine
             this.Controls.Add(panelTop);
             this.Name = "Gy_BarcodePrint";
             this.Text = "条码拆分打印程序（自动打印）";
-            FormClosed += Form1_FormClosed;
+            FormClosed += Gy_BarcodePrint_FormClosed;
             tabControl1.ResumeLayout(false);
             tabPageUnprinted.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)grdUnprinted).EndInit();
