@@ -465,44 +465,44 @@ namespace BarcodePrintEngine
         {
             // 未打印表格列
             grdUnprinted.ColumnCount = 8;
-            grdUnprinted.Columns[0].HeaderText = "ID";
-            grdUnprinted.Columns[0].Visible = false;
-            grdUnprinted.Columns[1].HeaderText = "条码编号";
-            grdUnprinted.Columns[1].Width = 200;
-            grdUnprinted.Columns[2].HeaderText = "物料代码";
-            grdUnprinted.Columns[2].Width = 120;
-            grdUnprinted.Columns[3].HeaderText = "物料名称";
-            grdUnprinted.Columns[3].Width = 200;
-            grdUnprinted.Columns[4].HeaderText = "数量";
-            grdUnprinted.Columns[4].Width = 70;
-            grdUnprinted.Columns[5].HeaderText = "是否打印";
-            grdUnprinted.Columns[5].Width = 100;
-            grdUnprinted.Columns[6].HeaderText = "打印时间";
-            grdUnprinted.Columns[6].Width = 150;
-            grdUnprinted.Columns[7].HeaderText = "打印机名称";
-            grdUnprinted.Columns[7].Width = 200;
+            grdUnprinted.Columns[COL_ID].HeaderText = "ID";
+            grdUnprinted.Columns[COL_ID].Visible = false;
+            grdUnprinted.Columns[COL_BARCODE].HeaderText = "条码编号";
+            grdUnprinted.Columns[COL_BARCODE].Width = 200;
+            grdUnprinted.Columns[COL_MATERIALCODE].HeaderText = "物料代码";
+            grdUnprinted.Columns[COL_MATERIALCODE].Width = 120;
+            grdUnprinted.Columns[COL_MATERIALNAME].HeaderText = "物料名称";
+            grdUnprinted.Columns[COL_MATERIALNAME].Width = 200;
+            grdUnprinted.Columns[COL_QTY].HeaderText = "数量";
+            grdUnprinted.Columns[COL_QTY].Width = 70;
+            grdUnprinted.Columns[COL_ISPRINTED].HeaderText = "是否打印";
+            grdUnprinted.Columns[COL_ISPRINTED].Width = 100;
+            grdUnprinted.Columns[COL_PRINTDATE].HeaderText = "打印时间";
+            grdUnprinted.Columns[COL_PRINTDATE].Width = 150;
+            grdUnprinted.Columns[COL_PRINTERNAME].HeaderText = "打印机名称";
+            grdUnprinted.Columns[COL_PRINTERNAME].Width = 200;
             grdUnprinted.ReadOnly = true;
             grdUnprinted.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             grdUnprinted.MultiSelect = true;
 
             // 已打印表格列（列定义与未打印相同）
             grdPrinted.ColumnCount = 8;
-            grdPrinted.Columns[0].HeaderText = "ID";
-            grdPrinted.Columns[0].Visible = false;
-            grdPrinted.Columns[1].HeaderText = "条码编号";
-            grdPrinted.Columns[1].Width = 200;
-            grdPrinted.Columns[2].HeaderText = "物料代码";
-            grdPrinted.Columns[2].Width = 120;
-            grdPrinted.Columns[3].HeaderText = "物料名称";
-            grdPrinted.Columns[3].Width = 200;
-            grdPrinted.Columns[4].HeaderText = "数量";
-            grdPrinted.Columns[4].Width = 70;
-            grdPrinted.Columns[5].HeaderText = "是否打印";
-            grdPrinted.Columns[5].Width = 100;
-            grdPrinted.Columns[6].HeaderText = "打印时间";
-            grdPrinted.Columns[6].Width = 180;
-            grdPrinted.Columns[7].HeaderText = "打印机名称";
-            grdPrinted.Columns[7].Width = 200;
+            grdPrinted.Columns[COL_ID].HeaderText = "ID";
+            grdPrinted.Columns[COL_ID].Visible = false;
+            grdPrinted.Columns[COL_BARCODE].HeaderText = "条码编号";
+            grdPrinted.Columns[COL_BARCODE].Width = 200;
+            grdPrinted.Columns[COL_MATERIALCODE].HeaderText = "物料代码";
+            grdPrinted.Columns[COL_MATERIALCODE].Width = 120;
+            grdPrinted.Columns[COL_MATERIALNAME].HeaderText = "物料名称";
+            grdPrinted.Columns[COL_MATERIALNAME].Width = 200;
+            grdPrinted.Columns[COL_QTY].HeaderText = "数量";
+            grdPrinted.Columns[COL_QTY].Width = 70;
+            grdPrinted.Columns[COL_ISPRINTED].HeaderText = "是否打印";
+            grdPrinted.Columns[COL_ISPRINTED].Width = 100;
+            grdPrinted.Columns[COL_PRINTDATE].HeaderText = "打印时间";
+            grdPrinted.Columns[COL_PRINTDATE].Width = 180;
+            grdPrinted.Columns[COL_PRINTERNAME].HeaderText = "打印机名称";
+            grdPrinted.Columns[COL_PRINTERNAME].Width = 200;
             grdPrinted.ReadOnly = true;
             grdPrinted.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             grdPrinted.MultiSelect = true;
@@ -556,14 +556,14 @@ namespace BarcodePrintEngine
                 foreach (DataRow row in ds.Tables[0].Rows)
                 {
                     object[] rowData = new object[8];
-                    rowData[0] = row["id"];
-                    rowData[1] = row["条码编号"].ToString();
-                    rowData[2] = row["物料代码"]?.ToString() ?? "";
-                    rowData[3] = row["物料名称"]?.ToString() ?? "";
+                    rowData[COL_ID] = row["id"];
+                    rowData[COL_BARCODE] = row["条码编号"].ToString();
+                    rowData[COL_MATERIALCODE] = row["物料代码"]?.ToString() ?? "";
+                    rowData[COL_MATERIALNAME] = row["物料名称"]?.ToString() ?? "";
                     object qtyVal = row["数量"];
                     if (qtyVal == DBNull.Value || qtyVal == null)
                     {
-                        rowData[4] = "0";
+                        rowData[COL_QTY] = "0";
                     }
                     else
                     {
@@ -571,17 +571,17 @@ namespace BarcodePrintEngine
                         try
                         {
                             decimal qty = Convert.ToDecimal(qtyVal);
-                            rowData[4] = qty.ToString("0");
+                            rowData[COL_QTY] = qty.ToString("0");
                         }
                         catch
                         {
-                            rowData[4] = qtyVal.ToString();
+                            rowData[COL_QTY] = qtyVal.ToString();
                         }
                     }
                     bool printed = (row["是否打印成功"] != DBNull.Value) && Convert.ToBoolean(row["是否打印成功"]);
-                    rowData[5] = printed ? "是" : "否";
-                    rowData[6] = row["打印时间"] == DBNull.Value ? "" : Convert.ToDateTime(row["打印时间"]).ToString("yyyy-MM-dd HH:mm");
-                    rowData[7] = row["打印机名称"].ToString();
+                    rowData[COL_ISPRINTED] = printed ? "是" : "否";
+                    rowData[COL_PRINTDATE] = row["打印时间"] == DBNull.Value ? "" : Convert.ToDateTime(row["打印时间"]).ToString("yyyy-MM-dd HH:mm");
+                    rowData[COL_PRINTERNAME] = row["打印机名称"].ToString();
 
                     if (printed)
                         grdPrinted.Rows.Add(rowData);
