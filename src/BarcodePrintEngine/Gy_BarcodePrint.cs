@@ -311,7 +311,7 @@ namespace BarcodePrintEngine
                         return;
                     }
 
-                    // 1️⃣ 查询主数据（从表）
+                    // 查询主数据（从表）
                     string safeAliasQuery = deviceAlias.Replace("'", "''");
                     string queryDataSql = $@"
                         SELECT 
@@ -329,7 +329,7 @@ namespace BarcodePrintEngine
                     if (dsQuery == null || dsQuery.Tables.Count == 0 || dsQuery.Tables[0].Rows.Count == 0)
                         return;
 
-                    // 2️⃣ 收集条码编号与主键
+                    // 收集条码编号与主键
                     List<string> barCodeList = new List<string>();
                     List<int> idList = new List<int>();
                     foreach (DataRow row in dsQuery.Tables[0].Rows)
@@ -341,7 +341,7 @@ namespace BarcodePrintEngine
                     }
                     if (barCodeList.Count == 0) return;
 
-                    // 3️⃣ 查询详情视图
+                    // 查询详情视图
                     string barCodesInSql = string.Join(",", barCodeList.Select(b => $"'{b}'"));
                     string viewDataSql = $@"
                         SELECT 
@@ -361,7 +361,7 @@ namespace BarcodePrintEngine
                     if (dsView == null || dsView.Tables.Count == 0 || dsView.Tables[0].Rows.Count == 0)
                         return;
 
-                    // 4️⃣ 构建临时 DataTable
+                    // 构建临时 DataTable
                     DataTable dt = new DataTable();
                     dt.Columns.Add("条码编号", typeof(string));
                     dt.Columns.Add("物料代码", typeof(string));
@@ -392,28 +392,28 @@ namespace BarcodePrintEngine
                         dt.Rows.Add(newRow);
                     }
 
-                    // 5️⃣ 构建临时预览表格
+                    // 构建临时预览表格
                     DataGridView tempGrid = new DataGridView();
                     tempGrid.DataSource = dt;
 
-                    // 6️⃣ 添加选择列
+                    // 添加选择列
                     DataGridViewCheckBoxColumn chkCol = new DataGridViewCheckBoxColumn();
                     chkCol.HeaderText = "选择";
                     chkCol.Name = "选择";
                     tempGrid.Columns.Insert(0, chkCol);
 
-                    // ★ 关键：全部行默认勾选
+                    // 全部行默认勾选
                     foreach (DataGridViewRow gridRow in tempGrid.Rows)
                     {
                         gridRow.Cells["选择"].Value = true;
                     }
 
-                    // 7️⃣ 绑定报表并打印
+                    // 绑定报表并打印
                     this.Sub_SetReport(printFile, tempGrid);
                     this.Report.Printer.PrinterName = txtPrinter.Text.Trim();
                     this.Report.Print(false);
 
-                    // 8️⃣ 更新从表状态
+                    // 更新从表状态
                     if (idList.Count > 0)
                     {
                         string idsInSql = string.Join(",", idList);
@@ -421,7 +421,7 @@ namespace BarcodePrintEngine
                         this.oCn.RunProc(updateSql);
                     }
 
-                    // 9️⃣ 刷新显示
+                    // 刷新显示
                     this.LoadData();
 
                     LogService.Write($"自动打印完成，共打印 {barCodeList.Count} 个条码。", "Vlog", true);
