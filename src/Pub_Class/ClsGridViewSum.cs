@@ -15,7 +15,7 @@ namespace Pub_Class
         //记录进入/新增时主Grid的数据
         public Cell OldCell = new Cell();
         public int NoCol;
-        public char chr = Convert.ToChar(",");
+        public char chr = ',';
         public string KeyItem;
         //删除和增加
         public bool NotAllowADDRow = false;
@@ -23,34 +23,34 @@ namespace Pub_Class
         #endregion
         public void BuildTotalCols(string[] Cols)
         {//合计列
-            long I;
+            int I;
             string s = "";
             for (I = 0; I < Cols.Length; I++)
             {
                 if (I == 0)
                 {
-                    s = Cols[Convert.ToInt32(I)];
+                    s = Cols[I];
                 }
                 else
                 {
-                    s = s + "," + Cols[Convert.ToInt32(I)];
+                    s = s + "," + Cols[I];
                 }
             }
             sTotalCols = s;
         }
         public void BuildAllowEditCols(string[] Cols)
         {//允许编辑的列
-            long I;
+            int I;
             string s = "";
             for (I = 0; I < Cols.Length; I++)
             {
                 if (I == 0)
                 {
-                    s = Cols[Convert.ToInt32(I)];
+                    s = Cols[I];
                 }
                 else
                 {
-                    s = s + "," + Cols[Convert.ToInt32(I)];
+                    s = s + "," + Cols[I];
                 }
             }
             sAllowEdit = s;
@@ -134,7 +134,7 @@ namespace Pub_Class
         }
         public void Total()
         {//合计当前数值
-            if (ClsPub.isStrNull(sTotalCols).ToString().Trim() == "") return;
+            if (ClsPub.isStrNull(sTotalCols).Trim() == "") return;
             string[] _Cols = sTotalCols.Split(chr);
             int i, t;
             int c = _Cols.Length;
@@ -156,10 +156,8 @@ namespace Pub_Class
                     oGridsum.Rows[0].Cells[ClsPub.isInt(_Cols[t])].Value = n.ToString();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = "";
-                s = ex.Message;
             }
         }
         public void LeaveCell()
@@ -202,8 +200,6 @@ namespace Pub_Class
             {
                 return;
             }
-            int c = ogrdMain.CurrentRow.Index;
-            int t = ogrdMain.CurrentCell.ColumnIndex;
             DisplayCurRow();
             Changelock = true;
             Changelock = false;
@@ -261,7 +257,6 @@ namespace Pub_Class
         public void DisplayCurRow()
         {//增加空白行
             if (CountNullRows() < 20) ogrdMain.Rows.Add();
-            long i = 0;
         }
         public long CountNullRows()
         {//取得空白行数
