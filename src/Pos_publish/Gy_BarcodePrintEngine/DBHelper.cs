@@ -328,7 +328,6 @@ namespace BarcodePrintEngine
         {
             try
             {
-                string strSql = "";
                 DataSet ds = RunProcReturn(@"exec h_p_Xt_GetMaxBillID @BillCode", new SqlParameter[] { new SqlParameter("@BillCode", BillCode ?? "") }, "h_p_Xt_GetMaxBillID");
 
 
@@ -387,7 +386,7 @@ namespace BarcodePrintEngine
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -406,7 +405,7 @@ namespace BarcodePrintEngine
             long Glida;
             int CodeLen;
             string sProfix = "";
-            char sZero = Convert.ToChar("0");
+            char sZero = '0';
             string sYear = DateTime.Today.Year.ToString();
             string sMonth = DateTime.Today.Month.ToString();
             string sToday = DateTime.Today.Day.ToString();

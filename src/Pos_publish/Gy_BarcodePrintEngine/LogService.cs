@@ -70,7 +70,7 @@ namespace BarcodePrintEngine
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -108,7 +108,7 @@ namespace BarcodePrintEngine
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
