@@ -833,7 +833,7 @@ namespace BarcodePrintEngine
                 }
                 else if (!isUnprintedTab)
                 {
-                    MessageBox.Show($"已打印记录重新打印完成（仅打印，不改变状态）。", "信息", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show("已打印记录重新打印完成（仅打印，不改变状态）。", "信息", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 MessageBox.Show("打印完成。", "信息", MessageBoxButtons.OK, MessageBoxIcon.Information);
 

@@ -442,7 +442,7 @@ namespace BarcodePrintEngine
                             {
                                 sZeroFull = new string(sZero, CodeLen - 1);
                                 this.RunProc("insert into Gy_MaxNum(BillCode,NowNumber) values('" + BillCode.Trim() + "',1)");
-                                sProfix = Profix.Trim() + sZeroFull + (1).ToString();
+                                sProfix = Profix.Trim() + sZeroFull + "1";
                             }
                             if (Add)
                             {
@@ -493,7 +493,7 @@ namespace BarcodePrintEngine
                                 this.RunProc("insert into Gy_Maxnum(BillCode,Kjyear,Period,whcode,NowNumber)  values('" +
                                              BillCode.Trim() + "','" + sYear + "','" + sMonth + "','" + sToday + "',1)");
                                 sProfix = Profix.Trim() + sYear + ("0" + sMonth).Substring(("0" + sMonth).Length - 2, 2) +
-                                          ("0" + sToday).Substring(("0" + sToday).Length - 2, 2) + sZeroFull + (1).ToString();
+                                          ("0" + sToday).Substring(("0" + sToday).Length - 2, 2) + sZeroFull + "1";
                             }
                             if (Add)
                             {
