@@ -12,7 +12,7 @@ using static Gy_BarcodePrint.Tests.Harness;
 namespace Gy_BarcodePrint.Tests
 {
     /// <summary>
-    /// 每项作业一个测试
+    /// 程序每项功能一个测试：启动、选择打印机、设备别名、条码打印、自动打印、日志、合计行表格
     /// </summary>
     public class JobTests
     {

@@ -13,7 +13,7 @@ using static Gy_BarcodePrint.Tests.Harness;
 namespace Gy_BarcodePrint.Tests
 {
     /// <summary>
-    /// 作业所依赖的规则、分支与错误路径
+    /// 各项功能所依赖的规则、分支与错误路径
     /// </summary>
     public class RuleTests
     {
